@@ -105,8 +105,8 @@ namespace NoiteProfunda
                 // radius is 10.5 before the Cfg.I factor and the cap of 14.
                 float k = Mathf.Clamp01((loud - 0.085f) / 0.12f);
                 float r = Mathf.Lerp(8f, 13f, k) * Mathf.Clamp(Cfg.I, 0.75f, 1.08f);
-                // During the Calma phase the radius shrinks by 15 percent.
-                if (Pacing.Phase == MusicDirector.Phase.Calma) r *= 0.85f;
+                // During the Calm phase the radius shrinks by 15 percent.
+                if (Pacing.Phase == Phase.Calm) r *= 0.85f;
                 try { ed.SetInvestigate(U.Eye(p), Mathf.Min(r, 14f), false); }
                 catch (Exception e) { Safe.Report("hearing.shout", e); }
             }

@@ -15,6 +15,9 @@ using UnityEngine;
 
 namespace NoiteProfunda
 {
+    // modificadores da noite; a ordem segue os pesos de Night.Compute
+    internal enum NightMod { None, Blackout, Fog, Hunt, Greed, Infestation, Whispers, BloodMoon, Mimics }
+
     // identifica a noite atual e mantem os sistemas alinhados a ela
     internal static class Night
     {

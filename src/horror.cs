@@ -104,7 +104,7 @@ internal static class Horror
             if (!string.IsNullOrEmpty(line)) title += "  ·  " + line;
             SemiFunc.UIFocusText(title, Color.white, Night.ModColor, 3.5f);
             Sfx.Play2D(Sfx.Boom, 0.32f * Vol, 0.9f);
-            if (!Cfg.Gentle) LightFx.FlickerAround(LocalPos, 22f, 1.6f, false, 18, force: true);
+            if (!Cfg.Gentle) LightFx.FlickerAround(LocalPos, 22f, 1.6f, false, 18, sound: true);
             Shake(1.2f, 0.7f);
         });
 
@@ -356,7 +356,7 @@ internal static class Horror
             if (d > 26f || d < 2f) continue;
             // Each enemy in range has a 30% chance per 0.6 s sample.
             if (!U.Chance(0.3f)) continue;
-            LightFx.FlickerAround(ep2, 4.5f, U.Rand(0.4f, 0.9f), false, 2, force: U.Chance(0.5f));
+            LightFx.FlickerAround(ep2, 4.5f, U.Rand(0.4f, 0.9f), false, 2, sound: U.Chance(0.5f));
             if (d < 12f && U.Chance(0.25f)) LightFx.FlashlightFlicker(0.35f);
         }
     }
@@ -552,14 +552,14 @@ internal static class Horror
             }
             case Ev.Flicker:
             {
-                int n = LightFx.FlickerAround(at, 10f, U.Rand(1.1f, 2.6f), false, 10, force: true);
+                int n = LightFx.FlickerAround(at, 10f, U.Rand(1.1f, 2.6f), false, 10, sound: true);
                 if (U.Chance(0.5f)) LightFx.FlashlightFlicker(U.Rand(0.6f, 1.4f));
                 // This counts as a success half the time even when no light flickered.
                 return n > 0 || U.Chance(0.5f);
             }
             case Ev.Blackout:
             {
-                int n = LightFx.FlickerAround(at, 17f, U.Rand(5f, 8f), true, 24, force: true);
+                int n = LightFx.FlickerAround(at, 17f, U.Rand(5f, 8f), true, 24, sound: true);
                 LightFx.FlashlightFlicker(U.Rand(1.2f, 2f));
                 // The flashlight has already flickered even when this returns false.
                 if (n == 0) return false;
