@@ -1,13 +1,12 @@
 /*
- * Test host: loads the plugin once per test run the way the loader does, in a scratch working
- * folder, and keeps every log line. Tests run one at a time: the mod's state is static.
+ * Test host: loads the plugin once per test run through the example host (as the loader does), in
+ * a scratch working folder, and keeps every log line. Tests run one at a time: the mod's state is static.
  */
 using System;
 using System.Collections.Generic;
 using System.IO;
-using BepInEx;
 using BepInEx.Logging;
-using NoiteProfunda;
+using NoiteProfunda.Example;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,18 +17,13 @@ namespace NoiteProfunda.Tests
     {
         internal static readonly List<string> Log = new List<string>();
         internal static string Folder;
-        private static Plugin plugin;
 
-        internal static Plugin Load()
+        internal static void Load()
         {
-            if (plugin != null) return plugin;
+            if (Folder != null) return;
             Folder = Path.Combine(Path.GetTempPath(), "noiteprofunda-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Folder);
-            Directory.SetCurrentDirectory(Folder);
-            UnityEngine.Application.persistentDataPath = Path.Combine(Folder, "persistent");
             ManualLogSource.Logged += (src, level, o) => Log.Add(level + ": " + o);
-            plugin = PluginLoader.Load<Plugin>();
-            return plugin;
+            Scene.LoadPlugin(Folder);
         }
     }
 }
