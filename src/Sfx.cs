@@ -171,10 +171,8 @@ internal static class Sfx
         if (ed == null || ed.enemiesSpawned == null) return;
         foreach (EnemyParent ep in ed.enemiesSpawned)
         {
-            if (ep == null) continue;
-            // The enemy's own objects and the parent's children: the sources sit on either.
-            Harvest(ep);
-            if (ep.Enemy != null) Harvest(ep.Enemy);
+            // The enemy sits under its parent, so the parent's children carry every source.
+            if (ep != null) Harvest(ep);
         }
     }
 
