@@ -54,7 +54,7 @@ public static class Scene
         PluginLoader.Load<Plugin>();
     }
 
-    /// <summary>The run's managers, mixer groups, font and TTS prefab, made once (again after Engine.Reset).</summary>
+    /// <summary>The run's managers, mixer groups, font and TTS prefab, made once.</summary>
     static RunManager Persistent()
     {
         if (run == null)

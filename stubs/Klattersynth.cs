@@ -23,15 +23,13 @@ namespace Strobotnik.Klattersynth
         /// <summary>Speed of the wobble; 1 gives three wobbles a second.</summary>
         public float flutterSpeed = 1f;
 
-        /// <summary>The last text spoken, and the text shown for it.</summary>
-        public string LastText { get; private set; }
+        /// <summary>The text shown for the last text spoken.</summary>
         public string LastDisplayText { get; private set; }
 
         /// <summary>Builds the clip for text and plays it. Only letters and digits count, so bracketsAsPhonemes
         /// changes nothing here: the phonemes inside brackets count as letters like any others.</summary>
         public void speak(int voiceBaseFrequency, SpeechSynth.VoicingSource voicingSource, string text, bool bracketsAsPhonemes, string displayText)
         {
-            LastText = text;
             LastDisplayText = displayText;
             int letters = 0;
             foreach (char ch in text ?? "") if (char.IsLetterOrDigit(ch)) letters++;

@@ -23,31 +23,23 @@ namespace ExitGames.Client.Photon
     {
         public bool Reliability;
         public static readonly SendOptions SendReliable = new SendOptions { Reliability = true };
-        public static readonly SendOptions SendUnreliable = new SendOptions { Reliability = false };
     }
 }
 
 namespace Photon.Realtime
 {
     public enum ReceiverGroup : byte { Others = 0, All = 1, MasterClient = 2 }
-    public enum EventCaching : byte { DoNotCache = 0, AddToRoomCache = 4, AddToRoomCacheGlobal = 5, RemoveFromRoomCache = 6 }
 
     public class RaiseEventOptions
     {
         public ReceiverGroup Receivers;
-        public EventCaching CachingOption;
-        public byte InterestGroup;
-        public int[] TargetActors;
     }
 
     public class Player
     {
         public int ActorNumber { get; }
         public string NickName { get; set; }
-        public string UserId { get; set; }
-        public bool IsLocal => Photon.Pun.PhotonNetwork.LocalPlayer.ActorNumber == ActorNumber;
-        public bool IsMasterClient => Photon.Pun.PhotonNetwork.CurrentRoom?.MasterClientId == ActorNumber;
-        public Player(int actorNumber, string nickName) { ActorNumber = actorNumber; NickName = nickName; UserId = "user" + actorNumber; }
+        public Player(int actorNumber, string nickName) { ActorNumber = actorNumber; NickName = nickName; }
         public override string ToString() => "#" + ActorNumber + " '" + NickName + "'";
     }
 
@@ -56,7 +48,6 @@ namespace Photon.Realtime
         public string Name { get; }
         /// <summary>Players by actor number.</summary>
         public Dictionary<int, Player> Players { get; } = new Dictionary<int, Player>();
-        public int PlayerCount => Players.Count;
         public int MasterClientId { get; internal set; }
         public Room(string name) { Name = name; }
     }
@@ -81,7 +72,6 @@ namespace Photon.Pun
         public static Room CurrentRoom { get; private set; }
         public static Player LocalPlayer { get; private set; } = new Player(-1, "");
         public static bool InRoom => CurrentRoom != null;
-        public static bool IsConnected => InRoom || OfflineMode;
         public static Player MasterClient =>
             CurrentRoom != null && CurrentRoom.Players.TryGetValue(CurrentRoom.MasterClientId, out Player p) ? p : null;
         public static bool IsMasterClient => OfflineMode || (InRoom && CurrentRoom.MasterClientId == LocalPlayer.ActorNumber);
@@ -123,8 +113,6 @@ namespace Photon.Pun
         /// <summary>Null for a scene object, which the master client controls.</summary>
         public Player Owner;
         public int OwnerActorNr => Owner != null ? Owner.ActorNumber : 0;
-        public bool IsMine => !PhotonNetwork.InRoom
-            || (Owner == null ? PhotonNetwork.IsMasterClient : Owner.ActorNumber == PhotonNetwork.LocalPlayer.ActorNumber);
 
         /// <summary>Every RPC as sent (nothing is invoked).</summary>
         public readonly List<(string Method, RpcTarget Target, object[] Parameters)> SentRpcs =
@@ -138,6 +126,4 @@ namespace Photon.Pun
     {
         public PhotonView photonView => GetComponent<PhotonView>();
     }
-
-    public class MonoBehaviourPunCallbacks : MonoBehaviourPun { }
 }

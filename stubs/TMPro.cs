@@ -50,7 +50,6 @@ namespace TMPro
         public FontStyles fontStyle { get; set; } = FontStyles.Normal;
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public TextOverflowModes overflowMode { get; set; } = TextOverflowModes.Overflow;
-        public bool richText { get; set; } = true;
     }
 
     public class TextMeshProUGUI : TMP_Text { }

@@ -13,14 +13,13 @@ using UnityEngine;
 /// <summary>A level of the game, an asset with a name.</summary>
 public class Level : UnityEngine.Object
 {
-    public Level() { }
     public Level(string name) { this.name = name; }
 }
 
 public class RunManager : MonoBehaviour
 {
     public static RunManager instance;
-    public Level levelCurrent, levelMainMenu, levelLobby, levelShop;
+    public Level levelCurrent, levelMainMenu;
     /// <summary>The run's playable levels (SemiFunc.RunIsLevel).</summary>
     public List<Level> levels = new List<Level>();
     public int levelsCompleted;

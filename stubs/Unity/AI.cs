@@ -10,9 +10,8 @@ namespace UnityEngine.AI
 {
     public struct NavMeshHit
     {
-        public Vector3 position, normal;
+        public Vector3 position;
         public float distance;
-        public int mask;
         public bool hit;
     }
 
@@ -37,7 +36,7 @@ namespace UnityEngine.AI
                 Vector3 p = new Vector3(System.Math.Clamp(s.x, mn.x, mx.x), System.Math.Clamp(s.y, mn.y, mx.y), System.Math.Clamp(s.z, mn.z, mx.z));
                 float d = (p - s).magnitude;
                 if (d <= maxDistance && d < hit.distance)
-                    hit = new NavMeshHit { position = p, normal = Vector3.up, distance = d, mask = 1, hit = true };
+                    hit = new NavMeshHit { position = p, distance = d, hit = true };
             }
             return hit.hit;
         }
@@ -47,12 +46,10 @@ namespace UnityEngine.AI
     {
         public float speed = 3.5f;
         public bool isStopped;
-        public Vector3 velocity;
         public Vector3 destination { get; set; }
         public bool hasPath { get; private set; }
         /// <summary>On the navmesh when a walkable point lies within 0.5 m of the agent.</summary>
         public bool isOnNavMesh => NavMesh.SamplePosition(transform.position, out _, 0.5f, NavMesh.AllAreas);
-        public float remainingDistance => hasPath ? (destination - transform.position).magnitude : 0f;
         /// <summary>Heads for the nearest walkable point to target (within 5 m); false when off the navmesh or none.</summary>
         public bool SetDestination(Vector3 target)
         {
@@ -61,16 +58,15 @@ namespace UnityEngine.AI
             if (hasPath) destination = h.position;
             return hasPath;
         }
-        public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
+        public void ResetPath() { hasPath = false; }
         public bool Warp(Vector3 newPosition) { ResetPath(); transform.position = newPosition; return isOnNavMesh; }
 
         protected internal override void OnEngineFrame(float dt)
         {
-            if (!hasPath || isStopped || dt <= 0f) { velocity = Vector3.zero; return; }
+            if (!hasPath || isStopped || dt <= 0f) return;
             Vector3 from = transform.position, to = destination - from;
             float step = speed * dt, left = to.magnitude;
             transform.position = left <= step ? destination : from + to * (step / left);
-            velocity = (transform.position - from) / dt;
             if (left <= step) hasPath = false;
         }
     }

@@ -2,7 +2,7 @@
  * Stand-in for the engine's audio: clips that keep their samples, sources that play them in the
  * frame step and hand each frame's samples to the OnAudioFilterRead of the components on their
  * GameObject, a one-pole low-pass filter, the listener, the output settings and mixer groups.
- * AudioSource.Played is a host-side record of every Play/PlayOneShot, read by the example and tests.
+ * AudioSource.Played is a host-side record of every Play, read by the example and tests.
  */
 using System;
 using System.Collections.Generic;
@@ -27,7 +27,6 @@ namespace UnityEngine
     public static class AudioSettings
     {
         public static int outputSampleRate = 48000;
-        public static double dspTime => Time.unscaledTime;
     }
 
     /// <summary>Interleaved float samples: samples frames of channels values each.</summary>
@@ -69,12 +68,12 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        /// <summary>Host-side recorder (not an engine API): one entry per Play/PlayOneShot, with the
+        /// <summary>Host-side recorder (not an engine API): one entry per Play, with the
         /// source's world position and the effective volume.</summary>
         public static readonly List<(AudioClip clip, Vector3 position, float volume, float pitch, AudioMixerGroup group, float spatialBlend)> Played = new();
 
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f, spatialBlend, dopplerLevel = 1f, minDistance = 1f, maxDistance = 500f, spread;
+        public float volume = 1f, pitch = 1f, spatialBlend, dopplerLevel = 1f, minDistance = 1f, maxDistance = 500f;
         public bool loop, playOnAwake = true, mute, ignoreListenerPause;
         public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
         public int priority = 128;
@@ -82,18 +81,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
 
         double pos, due;        // read position in clip frames; output frames owed (fractional part kept)
-        bool paused;
-        sealed class Shot { public AudioClip clip; public float scale; public double pos; }
-        List<Shot> shots;
-        int shotsOf;            // instance id owning shots: a clone shares the list reference, so it makes its own
-        List<Shot> Shots { get { if (shotsOf != GetInstanceID()) { shots = new List<Shot>(); shotsOf = GetInstanceID(); } return shots; } }
-
-        public float time
-        {
-            get => clip != null && clip.frequency > 0 ? (float)(pos / clip.frequency) : 0f;
-            set => pos = clip != null ? Math.Max(0.0, value * clip.frequency) : 0.0;
-        }
-        public int timeSamples { get => (int)pos; set => pos = Math.Max(0, value); }
 
         void OnEnable() { if (playOnAwake && clip != null) Play(); }
         void OnDisable() => Stop();
@@ -102,49 +89,24 @@ namespace UnityEngine
         {
             if (clip == null) return;
             if (isPlaying || pos >= clip.samples) pos = 0;
-            isPlaying = true; paused = false;
-            Record(clip, volume);
+            isPlaying = true;
+            Played.Add((clip, transform.position, volume, pitch, outputAudioMixerGroup, spatialBlend));
         }
 
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f)
-        {
-            if (c == null) return;
-            Shots.Add(new Shot { clip = c, scale = volumeScale });
-            Record(c, volume * volumeScale);
-        }
+        public void Stop() { isPlaying = false; pos = 0; }
 
-        public void Stop() { isPlaying = paused = false; pos = 0; Shots.Clear(); }
-        public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
-        public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
-
-        void Record(AudioClip c, float vol) =>
-            Played.Add((c, transform.position, vol, pitch, outputAudioMixerGroup, spatialBlend));
-
-        /// <summary>Mixes this frame's samples of the clip and the one-shots into a buffer at the output
-        /// rate and hands it to every OnAudioFilterRead on the GameObject, in component order.</summary>
+        /// <summary>Mixes this frame's samples of the clip into a buffer at the output rate and hands it
+        /// to every OnAudioFilterRead on the GameObject, in component order.</summary>
         protected internal override void OnEngineFrame(float dt)
         {
-            List<Shot> sh = Shots;
-            if (!isPlaying && sh.Count == 0) { due = 0; return; }
+            if (!isPlaying) { due = 0; return; }
             due += dt * AudioSettings.outputSampleRate;
             int n = (int)due;
             due -= n;
-            AudioClip first = isPlaying && clip != null ? clip : sh.Count > 0 ? sh[0].clip : null;
-            if (first == null) { isPlaying = false; return; }
-            int ch = first.channels;
+            if (clip == null) { isPlaying = false; return; }
+            int ch = clip.channels;
             float[] buf = new float[n * ch];
-            float gain = mute ? 0f : volume;
-            if (isPlaying)
-            {
-                if (clip == null || !Mix(clip, ref pos, loop, gain, buf, ch)) { isPlaying = false; pos = 0; }
-            }
-            for (int i = sh.Count - 1; i >= 0; i--)
-            {
-                double p = sh[i].pos;
-                bool on = Mix(sh[i].clip, ref p, false, gain * sh[i].scale, buf, ch);
-                sh[i].pos = p;
-                if (!on) sh.RemoveAt(i);
-            }
+            if (!Mix(mute ? 0f : volume, buf, ch)) { isPlaying = false; pos = 0; }
             foreach (Component c in gameObject.GetComponents<Component>())
             {
                 if (c == null || c is Behaviour b && !b.enabled) continue;
@@ -154,22 +116,23 @@ namespace UnityEngine
         }
 
         /// <summary>Adds clip frames to buf stepping by frequency*pitch/outputRate; false when it ended.</summary>
-        bool Mix(AudioClip c, ref double p, bool loopIt, float gain, float[] buf, int ch)
+        bool Mix(float gain, float[] buf, int ch)
         {
+            AudioClip c = clip;
             double step = (double)c.frequency * pitch / AudioSettings.outputSampleRate;
             int frames = buf.Length / ch;
             for (int i = 0; i < frames; i++)
             {
-                if (p >= c.samples || p < 0)
+                if (pos >= c.samples || pos < 0)
                 {
-                    if (!loopIt || c.samples == 0) return false;
-                    p = (p % c.samples + c.samples) % c.samples;
+                    if (!loop || c.samples == 0) return false;
+                    pos = (pos % c.samples + c.samples) % c.samples;
                 }
-                int f = (int)p;
+                int f = (int)pos;
                 for (int k = 0; k < ch; k++) buf[i * ch + k] += c.Sample(f, k) * gain;
-                p += step;
+                pos += step;
             }
-            return loopIt || p < c.samples;
+            return loop || pos < c.samples;
         }
 
         static readonly Dictionary<Type, MethodInfo> filters = new();
@@ -183,10 +146,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>One-pole low-pass at cutoffFrequency; lowpassResonanceQ is kept but a one-pole has no resonance.</summary>
+    /// <summary>One-pole low-pass at cutoffFrequency.</summary>
     public class AudioLowPassFilter : Behaviour
     {
-        public float cutoffFrequency = 5000f, lowpassResonanceQ = 1f;
+        public float cutoffFrequency = 5000f;
         float[] y;
         int yOf; // instance id owning y: a clone would share it, so it makes its own
 

@@ -16,7 +16,6 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
     public enum FindObjectsSortMode { None, InstanceID }
-    public enum FindObjectsInactive { Exclude, Include }
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class Object
@@ -57,7 +56,6 @@ namespace UnityEngine
         public static void DestroyImmediate(Object o) => Engine.Kill(o);
         public static void DontDestroyOnLoad(Object o) { }
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             T c = Instantiate(original, null);
@@ -117,8 +115,6 @@ namespace UnityEngine
         }
 
         public static T[] FindObjectsByType<T>(FindObjectsSortMode mode) where T : Object => Engine.Objects<T>().ToArray();
-        public static T[] FindObjectsByType<T>(FindObjectsInactive inactive, FindObjectsSortMode mode) where T : Object
-            => Engine.Objects<T>(inactive == FindObjectsInactive.Include).ToArray();
         public static T FindFirstObjectByType<T>() where T : Object => Engine.Objects<T>().FirstOrDefault();
     }
 
@@ -130,7 +126,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components)
         {
@@ -144,8 +139,6 @@ namespace UnityEngine
 
         public bool activeSelf => activeSelfField;
         public bool activeInHierarchy => !destroyed && activeSelfField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public GameObject gameObject => this;
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -202,7 +195,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => comps.OfType<T>().FirstOrDefault(c => !((Object)(object)c).destroyed);
-        public Component GetComponent(Type t) => comps.FirstOrDefault(c => t.IsInstanceOfType(c) && !c.destroyed);
         public T[] GetComponents<T>() => comps.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -254,8 +246,6 @@ namespace UnityEngine
         public string tag { get => go?.tag; set { if (go != null) go.tag = value; } }
         public bool CompareTag(string t) => go != null && go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type t) => go.GetComponent(t);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
@@ -307,9 +297,7 @@ namespace UnityEngine
             Engine.Advance(c);
             return c;
         }
-        public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
         public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines) if (c.owner == this) c.done = true; }
-        public static void print(object o) => Debug.Log(o);
     }
 
     public class YieldInstruction { }
@@ -336,10 +324,8 @@ namespace UnityEngine
         public Transform parent { get => parentField; set => SetParent(value, true); }
         public Transform root => parentField == null ? this : parentField.root;
         public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
@@ -363,11 +349,8 @@ namespace UnityEngine
             set => localRotation = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value;
         }
         public Vector3 lossyScale => parentField == null ? localScale : Vector3.Scale(parentField.lossyScale, localScale);
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -380,12 +363,7 @@ namespace UnityEngine
             return Div(Quaternion.Inverse(localRotation) * (inParent - localPosition), localScale);
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public void LookAt(Vector3 target) { Vector3 d = target - position; if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d); }
-        public void LookAt(Transform target) => LookAt(target.position);
-        public void Translate(Vector3 d) => localPosition += d;
         public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentField) if (t == p) return true; return false; }
     }
 
     /// <summary>UI layout transform. A root canvas's rect is a 1920x1080 screen.</summary>
@@ -489,15 +467,6 @@ namespace UnityEngine
                 if (p.at <= Time.time) { pendingDestroy.Remove(p); Kill(p.o); }
         }
 
-        /// <summary>Destroys every object and sets the clock back to zero.</summary>
-        public static void Reset()
-        {
-            foreach (Object o in all.ToArray()) Kill(o);
-            all.Clear(); pendingDestroy.Clear(); coroutines.Clear();
-            Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = 0f;
-            Time.frameCount = 0; Time.timeScale = 1f;
-        }
-
         private static bool Ready(Coroutine co)
         {
             if (co.done) return false;
@@ -576,9 +545,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object o) => Console.WriteLine(o);
-        public static void LogWarning(object o) => Console.WriteLine("Aviso: " + o);
-        public static void LogError(object o) => Console.WriteLine("Erro: " + o);
         public static void LogException(Exception e) => Console.WriteLine("Excecao: " + e);
     }
 
@@ -588,17 +554,13 @@ namespace UnityEngine
         private static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         public static void Register(string path, Object o) => assets[path] = o;
         public static T Load<T>(string path) where T : Object => assets.TryGetValue(path, out Object o) && o ? o as T : null;
-        public static Object Load(string path) => Load<Object>(path);
     }
 
     public static class Application
     {
         /// <summary>Set by the host to a folder of its own.</summary>
         public static string persistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "persistent");
-        public static bool isPlaying => true;
     }
-
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 }
 
 // MenuFx names this namespace in a using and calls nothing from it.

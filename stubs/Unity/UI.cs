@@ -11,10 +11,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder;
-        public bool overrideSorting;
-        public Camera worldCamera;
-        /// <summary>True when no canvas sits above this one.</summary>
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
     }
 
     public class CanvasRenderer : Component { }
@@ -34,12 +30,6 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
         public virtual bool raycastTarget { get; set; } = true;
-        public virtual Material material { get; set; }
-        public CanvasRenderer canvasRenderer
-        {
-            get { CanvasRenderer r = GetComponent<CanvasRenderer>(); return r != null ? r : gameObject.AddComponent<CanvasRenderer>(); }
-        }
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class MaskableGraphic : Graphic { }
@@ -47,6 +37,5 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-        public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
     }
 }
