@@ -177,9 +177,11 @@ internal static class Hunter
 		Vector3 pos = p.transform.position;
 
 		float dt = Time.time - b.LastSeenTime;
-		// Velocity is estimated only when the previous sighting was between 0.01 and 1.2 s ago;
-		// otherwise it is zero. Example: 3 m moved in 0.5 s gives 6 m/s.
-		b.LastSeenVel = dt is < 1.2f and > 0.01f ? (pos - b.LastSeenPos) / dt : Vector3.zero;
+		int pid = p.GetInstanceID();
+		// Velocity is estimated only when the previous sighting was of the same player, between
+		// 0.01 and 1.2 s ago; otherwise it is zero. Example: 3 m moved in 0.5 s gives 6 m/s.
+		b.LastSeenVel = pid == b.LastSeenId && dt is < 1.2f and > 0.01f ? (pos - b.LastSeenPos) / dt : Vector3.zero;
+		b.LastSeenId = pid;
 		b.LastSeenPos = pos;
 		b.LastSeenTime = Time.time;
 		// Opens an episode that Scan closes 4 s after the last sighting. Clearing RevisitPending

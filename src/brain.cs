@@ -1,6 +1,6 @@
 /*
- * Per-enemy record holding an Enemy reference, last-seen position, velocity and time (-999 until
- * set), revisit plans and tuning multipliers.
+ * Per-enemy record holding an Enemy reference, last-seen player, position, velocity and time (-999
+ * until set), revisit plans and tuning multipliers.
  */
 using UnityEngine;
 
@@ -10,6 +10,7 @@ internal sealed class Brain
 {
     public Enemy E;
     public bool VisionApplied;
+    public int LastSeenId;
     public Vector3 LastSeenPos;
     public Vector3 LastSeenVel;
     public bool EpisodeOpen;

@@ -147,6 +147,12 @@ namespace NoiteProfunda.Tests
             Assert.False(b.EpisodeOpen);
             Assert.Equal(before + 1, e.StateInvestigate.triggered);
             Assert.True(Vector3.Distance(e.StateInvestigate.onInvestigateTriggeredPosition, new Vector3(0f, 0f, 6f)) < 0.01f);
+            // Two players seen a moment apart give no velocity between them.
+            var vision = e.GetComponentInChildren<EnemyVision>();
+            vision.VisionTrigger(0, L.Mate, false, false);
+            Engine.Step(0.3f);
+            vision.VisionTrigger(0, L.Local, false, false);
+            Assert.Equal(Vector3.zero, b.LastSeenVel);
         }
 
         [Theory]
