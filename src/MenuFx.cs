@@ -139,7 +139,7 @@ internal static class MenuFx
             // Prefers the first MenuLogoHalloweenOverlay in the scene when its transform is a
             // RectTransform; a lookup failure falls through to the page's left panel.
             MenuLogoHalloweenOverlay ov = Object.FindFirstObjectByType<MenuLogoHalloweenOverlay>();
-            if (ov != null && ((Component)ov).transform is RectTransform rt) return rt;
+            if (ov != null && ov.transform is RectTransform rt) return rt;
         }
         catch { }
         return p.rectTransformLeft;
@@ -161,14 +161,14 @@ internal static class MenuFx
             logo = hostRt;
             // The game's marketing title font, or null when that text is missing; the title keeps
             // TMP's default font in that case.
-            TMP_FontAsset font = p.marketingTitleText == null ? null : ((TMP_Text)p.marketingTitleText).font;
+            TMP_FontAsset font = p.marketingTitleText == null ? null : p.marketingTitleText.font;
             Txt.SetReferenceFont(font);
 
             // The previous title is destroyed so repeated Attach calls never stack copies.
-            if (title != null) Object.Destroy(((Component)title).gameObject);
-            GameObject go = new GameObject("NoiteProfunda.Title", new System.Type[] { typeof(RectTransform), typeof(CanvasRenderer) }) { layer = ((Component)hostRt).gameObject.layer };
+            if (title != null) Object.Destroy(title.gameObject);
+            GameObject go = new GameObject("NoiteProfunda.Title", typeof(RectTransform), typeof(CanvasRenderer)) { layer = hostRt.gameObject.layer };
             titleRt = go.GetComponent<RectTransform>();
-            ((Transform)titleRt).SetParent((Transform)hostRt, false);
+            titleRt.SetParent(hostRt, false);
             // Stretched across the host's bottom edge, 24% of its height tall and raised 2%; with
             // lh = 200 that is 48 units tall, 4 up.
             titleRt.anchorMin = new Vector2(0f, 0f); titleRt.anchorMax = new Vector2(1f, 0f);
@@ -176,25 +176,25 @@ internal static class MenuFx
             titleRt.sizeDelta = new Vector2(0f, lh * 0.24f);
             titleRt.anchoredPosition = new Vector2(0f, lh * 0.02f);
             title = go.AddComponent<TextMeshProUGUI>();
-            if (font != null) ((TMP_Text)title).font = font;
-            ((Graphic)title).raycastTarget = false;
-            ((TMP_Text)title).alignment = TextAlignmentOptions.Center;
-            ((TMP_Text)title).enableAutoSizing = true;
-            ((TMP_Text)title).fontSizeMin = 4f;
-            ((TMP_Text)title).fontSizeMax = Mathf.Max(8f, lh * 0.20f);
-            ((TMP_Text)title).characterSpacing = 14f;
-            ((TMP_Text)title).fontStyle = FontStyles.Bold;
-            ((TMP_Text)title).text = Loc.Ui("brand", font);
-            ((Graphic)title).color = new Color(0.82f, 0.07f, 0.07f, 1f);
+            if (font != null) title.font = font;
+            title.raycastTarget = false;
+            title.alignment = TextAlignmentOptions.Center;
+            title.enableAutoSizing = true;
+            title.fontSizeMin = 4f;
+            title.fontSizeMax = Mathf.Max(8f, lh * 0.20f);
+            title.characterSpacing = 14f;
+            title.fontStyle = FontStyles.Bold;
+            title.text = Loc.Ui("brand", font);
+            title.color = new Color(0.82f, 0.07f, 0.07f, 1f);
 
             // The snow strip is rebuilt on each Attach and exists only in winter.
-            if (snowCap != null) Object.Destroy(((Component)snowCap).gameObject);
+            if (snowCap != null) Object.Destroy(snowCap.gameObject);
             snowCap = null;
             if (Seasonal.IsWinter)
             {
-                GameObject sn = new GameObject("NoiteProfunda.Snow", new System.Type[] { typeof(RectTransform), typeof(CanvasRenderer), typeof(RawImage) }) { layer = ((Component)hostRt).gameObject.layer };
+                GameObject sn = new GameObject("NoiteProfunda.Snow", typeof(RectTransform), typeof(CanvasRenderer), typeof(RawImage)) { layer = hostRt.gameObject.layer };
                 RectTransform rt = sn.GetComponent<RectTransform>();
-                ((Transform)rt).SetParent((Transform)hostRt, false);
+                rt.SetParent(hostRt, false);
                 rt.anchorMin = new Vector2(0f, 1f); rt.anchorMax = new Vector2(1f, 1f);
                 rt.pivot = new Vector2(0.5f, 0.5f);
                 // Anchors already span the full width, so the x size adds 4% of host width on top;
@@ -202,7 +202,7 @@ internal static class MenuFx
                 rt.sizeDelta = new Vector2(hostRt.rect.width * 0.04f, lh * 0.16f);
                 rt.anchoredPosition = new Vector2(0f, -lh * 0.02f);
                 snowCap = sn.GetComponent<RawImage>();
-                ((Graphic)snowCap).raycastTarget = false;
+                snowCap.raycastTarget = false;
                 snowCap.texture = SnowTexture();
             }
 
@@ -220,9 +220,9 @@ internal static class MenuFx
         if (snowTex != null) return snowTex;
         const int W = 160, H = 20;
         snowTex = new Texture2D(W, H, TextureFormat.RGBA32, false);
-        ((Texture)snowTex).filterMode = FilterMode.Point;
-        ((Texture)snowTex).wrapMode = TextureWrapMode.Clamp;
-        ((Object)snowTex).hideFlags = HideFlags.DontUnloadUnusedAsset;
+        snowTex.filterMode = FilterMode.Point;
+        snowTex.wrapMode = TextureWrapMode.Clamp;
+        snowTex.hideFlags = HideFlags.DontUnloadUnusedAsset;
         Color32[] px = new Color32[W * H];
         // Fixed seed, so the strip has the same shape every time it is built.
         System.Random rng = new System.Random(1225);
@@ -269,7 +269,7 @@ internal static class MenuFx
         bool glitch = now < glitchUntil && !Cfg.Gentle;
         // Rebuilt each frame and compared below, so the plain text returns on the first frame
         // after a burst.
-        string baseline = Loc.Ui("brand", ((TMP_Text)title).font);
+        string baseline = Loc.Ui("brand", title.font);
         if (glitch)
         {
             _sb.Length = 0;
@@ -281,20 +281,20 @@ internal static class MenuFx
                 if (c != ' ' && Random.value < 0.25f) c = GlitchChars[Random.Range(0, GlitchChars.Length)];
                 _sb.Append(c);
             }
-            ((TMP_Text)title).text = _sb.ToString();
+            title.text = _sb.ToString();
             // Jitter up to 1.5% of logo height on each axis; lh = 200 gives ±3 around the resting
             // offset.
             float off = lh * 0.015f;
             titleRt.anchoredPosition = new Vector2(Random.Range(-off, off), lh * 0.02f + Random.Range(-off, off));
-            ((Graphic)title).color = Random.value < 0.5f ? new Color(1f, 0.9f, 0.9f, 1f) : new Color(0.6f, 0f, 0f, 0.8f);
+            title.color = Random.value < 0.5f ? new Color(1f, 0.9f, 0.9f, 1f) : new Color(0.6f, 0f, 0f, 0.8f);
         }
         else
         {
-            if (((TMP_Text)title).text != baseline) ((TMP_Text)title).text = baseline;
+            if (title.text != baseline) title.text = baseline;
             titleRt.anchoredPosition = new Vector2(0f, lh * 0.02f);
             // Perlin noise keeps the alpha breathing between about 0.78 and 1.0.
             float t = 0.78f + 0.22f * Mathf.PerlinNoise(now * 0.8f, 3.7f);
-            ((Graphic)title).color = new Color(0.82f, 0.07f, 0.07f, t);
+            title.color = new Color(0.82f, 0.07f, 0.07f, t);
         }
     }
 
@@ -336,7 +336,7 @@ internal static class MenuFx
                 Light l = all[i];
                 // Inactive lights and those at or below 0.01 intensity are skipped; each kept
                 // light's intensity goes into lightBase at the same index.
-                if (l == null || !((Behaviour)l).isActiveAndEnabled || l.intensity <= 0.01f) continue;
+                if (l == null || !l.isActiveAndEnabled || l.intensity <= 0.01f) continue;
                 lights.Add(l);
                 lightBase.Add(l.intensity);
             }

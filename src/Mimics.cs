@@ -54,7 +54,7 @@ internal static class Mimics
         try
         {
             LevelGenerator lg = LevelGenerator.Instance;
-            if (lg != null && lg.LevelPathTruck != null) return ((Component)lg.LevelPathTruck).transform.position;
+            if (lg != null && lg.LevelPathTruck != null) return lg.LevelPathTruck.transform.position;
         }
         catch { }
         // A NaN x marks "no truck found"; Choose then skips the distance filter.
@@ -82,7 +82,7 @@ internal static class Mimics
             // Relies on the enum order: any volume type after Medium is excluded.
             if (v.volumeType > ValuableVolume.Type.Medium) continue; // tiny to medium only
             // Valuables within 15 m of the truck are never chosen.
-            if (hasTruck && Vector3.Distance(((Component)v).transform.position, truck) < 15f) continue;
+            if (hasTruck && Vector3.Distance(v.transform.position, truck) < 15f) continue;
             int id;
             if (net)
             {
@@ -136,7 +136,7 @@ internal static class Mimics
     {
         Vector3 at = pgo.centerPoint;
         // A zero centre point falls back to the object's transform position.
-        if (at == Vector3.zero) at = ((Component)v).transform.position;
+        if (at == Vector3.zero) at = v.transform.position;
 
         AudioClip voice = Sfx.RandomCreature();
         if (voice != null) Sfx.Play3D(voice, at, 0.95f, Random.Range(1.15f, 1.35f), 1.4f);

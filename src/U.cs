@@ -108,7 +108,7 @@ namespace NoiteProfunda
                 if (visionMask == -2)
                 {
                     // If the game's lookup throws, every layer counts as an obstruction.
-                    try { visionMask = (int)SemiFunc.LayerMaskGetVisionObstruct(); }
+                    try { visionMask = SemiFunc.LayerMaskGetVisionObstruct(); }
                     catch { visionMask = Physics.AllLayers; }
                 }
                 return visionMask;
