@@ -250,7 +250,7 @@ namespace NoiteProfunda
         }
 
         // Voz sintetica (Klattersynth) em 3D.
-        internal static bool Speak3D(string text, Vector3 at, Transform follow, int freq, Strobotnik.Klattersynth.SpeechSynth.VoicingSource voicing, float vol, float maxDist, int msPerFrame, int flutter)
+        internal static bool Speak3D(string text, Vector3 at, Transform follow, int freq, SpeechSynth.VoicingSource voicing, float vol, float maxDist, int msPerFrame, int flutter)
         {
             if (string.IsNullOrEmpty(text)) return false;
             GameObject go = null;
@@ -344,7 +344,7 @@ namespace NoiteProfunda
             }
             // Reached both when no prefab exists and when the prefab path threw, with a fixed 110
             // base frequency, 0.9 volume and a 26 m range.
-            return Speak3D(text, at, follow, 110, Strobotnik.Klattersynth.SpeechSynth.VoicingSource.natural, 0.9f, 26f, 10, 10);
+            return Speak3D(text, at, follow, 110, SpeechSynth.VoicingSource.natural, 0.9f, 26f, 10, 10);
         }
 
         // ---- voce falou -> ela responde ----
@@ -553,15 +553,15 @@ namespace NoiteProfunda
             Transform follow;
             if (!Where(me, who, out at, out follow)) return;
 
-            int actor2 = Actor(who);
+            int whoActor = Actor(who);
             bool done = false;
             float len = 1.5f;
-            Voices.Clip clip = Voices.Take(actor2);
+            Voices.Clip clip = Voices.Take(whoActor);
             if (clip != null)
             {
                 // as vezes um pouco mais grave
                 float illPitch = U.Chance(0.15f) ? U.Rand(0.86f, 0.93f) : 1f;
-                done = PlayClip(clip, at, follow, U.Rand(0.85f, 1f), illPitch, Voices.GroupOf(actor2));
+                done = PlayClip(clip, at, follow, U.Rand(0.85f, 1f), illPitch, Voices.GroupOf(whoActor));
                 // len feeds the footstep delay: a 2 s clip at pitch 0.9 gives about 2.22 s.
                 if (done && clip.Audio != null) len = clip.Audio.length / illPitch;
             }
@@ -723,15 +723,15 @@ namespace NoiteProfunda
             if (!Horror.Active) yield break;
             // Voz grave.
             int freq = 62 + rng.Next(0, 18);
-            Vector3 at2 = at + Vector3.up * 1.3f;
-            Speak3D(name, at2, null, freq, Strobotnik.Klattersynth.SpeechSynth.VoicingSource.natural, 1f, 40f, 19, 55);
+            Vector3 voiceAt = at + Vector3.up * 1.3f;
+            Speak3D(name, voiceAt, null, freq, SpeechSynth.VoicingSource.natural, 1f, 40f, 19, 55);
             if (isMe) LightFx.FlashlightFlicker(0.6f);
             // The repeat comes 2.3 to 2.9 s later, and Horror.Active is checked again after each
             // wait.
             yield return new WaitForSeconds(2.3f + (float)rng.NextDouble() * 0.6f);
             if (!Horror.Active) yield break;
             // O mesmo nome outra vez, mais lento e mais baixo de tom.
-            Speak3D(name + "...", at2, null, freq - 8, Strobotnik.Klattersynth.SpeechSynth.VoicingSource.impulse, 1f, 34f, 22, 70);
+            Speak3D(name + "...", voiceAt, null, freq - 8, SpeechSynth.VoicingSource.impulse, 1f, 34f, 22, 70);
         }
 
         private static void Shared(Vector3 at, System.Random rng, PlayerAvatar me)
@@ -768,7 +768,7 @@ namespace NoiteProfunda
             if (!Horror.Active) yield break;
             // The last knock's pitch of 0.7 is below the earlier range, and its volume is clamped
             // to 1.
-            Sfx.Play3D(Sfx.Knock, src, Mathf.Clamp01(1f * Vol), 0.7f, 1.6f);
+            Sfx.Play3D(Sfx.Knock, src, Mathf.Clamp01(Vol), 0.7f, 1.6f);
         }
     }
 }

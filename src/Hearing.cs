@@ -71,10 +71,10 @@ namespace NoiteProfunda
             List<PlayerAvatar> list = U.Players;
             if (ed == null || list == null) return;
 
-            const float half = -0.01f;
+            const float logDecay = -0.01f;
             // decay is about 0.990 per tick; at four ticks a second, a score with no new noise
             // halves in roughly 17 seconds.
-            float decay = Mathf.Exp(half);
+            float decay = Mathf.Exp(logDecay);
             for (int i = 0; i < list.Count; i++)
             {
                 PlayerAvatar p = list[i];
@@ -83,8 +83,7 @@ namespace NoiteProfunda
                 float loud = Loudness(p);
                 bool inTruck = U.InTruck(p);
 
-                float n;
-                n = noise.TryGetValue(id, out n) ? n : 0f;
+                float n = noise.TryGetValue(id, out float prev) ? prev : 0f;
                 // Loudness above 0.02 adds 5 per unit, so 0.1 adds 0.4 per tick; inside the truck
                 // the score only decays.
                 n = n * decay + (inTruck ? 0f : Mathf.Max(0f, loud - 0.02f) * 0.25f * 20f);

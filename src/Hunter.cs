@@ -654,7 +654,7 @@ internal static class Hunter
 			float need = p.isCrawling ? 0.6f : 1.2f;
 			if (t < need) continue;
 			if (!LightFx.IsDark(pos)) continue;
-			if (U.NearestEnemyDist(pos, out Enemy near) < 3.2f) continue;
+			if (U.NearestEnemyDist(pos, out _) < 3.2f) continue;
 
 			// Raises the timer to at least 0.3 s but never lowers it. Repeated every 0.2 s pass,
 			// it stays up while the conditions hold.

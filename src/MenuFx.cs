@@ -230,19 +230,19 @@ internal static class MenuFx
         {
             // Lowest snow row of this column: 6 plus two sine waves, clamped to 2..16; at x = 0 it
             // is 6 + 0 + 2·sin 1.3 ≈ 7.9, truncated to 7.
-            int cols = Mathf.Clamp((int)(6 + 3f * Mathf.Sin(x * 0.21f) + 2f * Mathf.Sin(x * 0.53f + 1.3f)), 2, 16);
+            int bottom = Mathf.Clamp((int)(6 + 3f * Mathf.Sin(x * 0.21f) + 2f * Mathf.Sin(x * 0.53f + 1.3f)), 2, 16);
             // About 6% of columns get that lower bound dropped by 3 to 6 rows, floored at 0.
-            if (rng.NextDouble() < 0.06) cols = Mathf.Max(0, cols - rng.Next(3, 7)); // the odd chunk gone
+            if (rng.NextDouble() < 0.06) bottom = Mathf.Max(0, bottom - rng.Next(3, 7)); // the odd chunk gone
             // Top snow row varies from 15 to 18; at x = 0 it is 18 - (int)1.5 = 17.
-            int lit = 18 - (int)(1.5f + Mathf.Sin(x * 0.37f) * 1.5f);
+            int top = 18 - (int)(1.5f + Mathf.Sin(x * 0.37f) * 1.5f);
             for (int y = 0; y < H; y++) // y low→high (texture coords bottom-up = UI bottom-up)
             {
-                // Pixels outside cols..lit (inclusive) are fully transparent.
-                bool col = y >= cols && y <= lit;
+                // Pixels outside bottom..top (inclusive) are fully transparent.
+                bool snow = y >= bottom && y <= top;
                 // The top two filled rows are white; lower rows use 232 for red and green while
                 // blue stays 255.
-                byte tint = (byte)(y > lit - 2 ? 255 : 232); // 2 lit rows, rest shadowed
-                px[y * W + x] = col ? new Color32(tint, tint, 255, 255) : new Color32(0, 0, 0, 0);
+                byte tint = (byte)(y > top - 2 ? 255 : 232); // 2 lit rows, rest shadowed
+                px[y * W + x] = snow ? new Color32(tint, tint, 255, 255) : new Color32(0, 0, 0, 0);
             }
         }
         snowTex.SetPixels32(px);

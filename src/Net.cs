@@ -51,10 +51,10 @@ namespace NoiteProfunda
             {
                 if (ev == null || ev.Code != Code) return;   // not ours — hands off
 
-                var active = PhotonNetwork.MasterClient;
+                var master = PhotonNetwork.MasterClient;
                 // A null master client drops the event, as does a sender whose actor number
                 // differs from the master's.
-                if (active == null || ev.Sender != active.ActorNumber) return;   // only the master client speaks
+                if (master == null || ev.Sender != master.ActorNumber) return;   // only the master client speaks
 
                 // Payloads that are not object[] reach OnGroup as null.
                 Calls.OnGroup(ev.CustomData as object[]);

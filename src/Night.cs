@@ -71,10 +71,8 @@ namespace NoiteProfunda
             // Compute must run before the seasonal step, because ApplyForLevel reads
             // Night.RunLevel and Night.Mod to decide whether to force Halloween.
             Compute();
-            {
-                try { Seasonal.ApplyForLevel(); }
-                catch (Exception ex) { Safe.Report("season", ex); }
-            }
+            try { Seasonal.ApplyForLevel(); }
+            catch (Exception ex) { Safe.Report("season", ex); }
             ResetSystems();                   // estado de noite anterior nunca vaza
         }
 
@@ -126,14 +124,14 @@ namespace NoiteProfunda
             // index has already been drawn.
             if (!Cfg.WorldOn || Number <= 1) return;
 
-            // o efeito do indice 5 so entra no sorteio a partir da terceira noite
             if (r.NextDouble() < 0.05) { Mod = NightMod.BloodMoon; return; }
             // Weights are indexed by NightMod value; an entry weighing 0 can never be picked,
             // because roll is never below 0.
             int[] weights = { 30, 12, 11, 10, 10, 0, 10, 0, 8 };
-            // From night 3 the weights sum to 100, so roll is 0..99; on night 2 index 5 weighs 0
-            // and the sum is 91.
-            weights[5] = Number >= 3 ? 9 : 0;
+            // a Infestacao so entra no sorteio a partir da terceira noite
+            // From night 3 the weights sum to 100, so roll is 0..99; on night 2 Infestation weighs
+            // 0 and the sum is 91.
+            weights[(int)NightMod.Infestation] = Number >= 3 ? 9 : 0;
             int total = 0;
             for (int i = 0; i < weights.Length; i++) total += weights[i];
             int roll = r.Next(total);
@@ -223,18 +221,18 @@ namespace NoiteProfunda
         internal static void Tick()
         {
             // cobre um gerador que apareceu sem passar pelo hook do Start
-            LevelGenerator g0 = LevelGenerator.Instance;
+            LevelGenerator gen = LevelGenerator.Instance;
             // Calls OnGeneratorStart directly when a new generator exists that the hook has not
             // handled; its id check keeps this from repeating on later frames.
-            if (g0 != null && g0.GetInstanceID() != GenId)
-                OnGeneratorStart(g0);
+            if (gen != null && gen.GetInstanceID() != GenId)
+                OnGeneratorStart(gen);
             GameDirector director = GameDirector.instance;
             bool gameplayReady = RunLevel
-                && g0 != null
+                && gen != null
                 && director != null
-                && g0.Generated
+                && gen.Generated
                 && director.currentState == GameDirector.gameState.Main
-                && g0.GetInstanceID() == GenId;
+                && gen.GetInstanceID() == GenId;
             // a noite so fica viva com o nivel gerado e o jogo no estado principal
             if (gameplayReady)
             {

@@ -171,8 +171,8 @@ namespace NoiteProfunda
                 if (Night.Mod == NightMod.Blackout) targetVig += 0.12f;
                 if (Night.Mod == NightMod.BloodMoon) vigCol = new Color(0.16f, 0f, 0f);
                 // morreu: sem vinheta
-                PlayerAvatar la = U.Local;
-                if (la != null && !U.Alive(la)) targetVig = 0f;
+                PlayerAvatar me = U.Local;
+                if (me != null && !U.Alive(me)) targetVig = 0f;
             }
             else if (MenuVignette > 0.001f)
             {

@@ -13,9 +13,9 @@ namespace NoiteProfunda {
     private static bool Prepare() { return Cfg.OpeningOn; }
     private static void Postfix(LoadingUI __instance) {
       try {
-        var ru = RunManager.instance;
+        var rm = RunManager.instance;
         var g = LevelGenerator.Instance;
-        if (ru == null || ru.skipLoadingUI || g == null || g.Level == null) return;
+        if (rm == null || rm.skipLoadingUI || g == null || g.Level == null) return;
         if (!SemiFunc.RunIsLevel(g.Level)) return;
         // Refreshes the night state when this generator instance differs from the one last
         // recorded.
@@ -28,13 +28,13 @@ namespace NoiteProfunda {
           levelNumber.text = Night.Title(levelNumber.font);
         }
         if (levelName != null) {
-          string who = Night.ModName(levelName.font);
+          string label = Night.ModName(levelName.font);
           // Falls back to the hint text when no mod name is available.
-          if (string.IsNullOrEmpty(who)) who = Night.ModHint(levelName.font);
-          if (!string.IsNullOrEmpty(who)) {
-            string seal = ColorUtility.ToHtmlStringRGB(Night.ModColor);
+          if (string.IsNullOrEmpty(label)) label = Night.ModHint(levelName.font);
+          if (!string.IsNullOrEmpty(label)) {
+            string hex = ColorUtility.ToHtmlStringRGB(Night.ModColor);
             levelName.overflowMode = TMPro.TextOverflowModes.Overflow;
-            levelName.text = levelName.text + "\n<size=50%><color=#" + seal + ">" + who + "</color></size>";
+            levelName.text = levelName.text + "\n<size=50%><color=#" + hex + ">" + label + "</color></size>";
           }
         }
       } catch (System.Exception e) { Safe.Report("p.loading", e); }

@@ -345,18 +345,18 @@ internal static class Horror
         if (Cfg.Gentle) return;
         var director = EnemyDirector.instance;
         if (director == null) return;
-        Vector3 me2 = me.transform.position;
+        Vector3 myPos = me.transform.position;
         for (int i = 0; i < director.enemiesSpawned.Count; i++)
         {
             EnemyParent ep = director.enemiesSpawned[i];
             if (ep == null || !ep.Spawned || ep.Enemy == null) continue;
-            Vector3 ep2 = U.EnemyPos(ep.Enemy);
-            float d = Vector3.Distance(ep2, me2);
+            Vector3 enemyPos = U.EnemyPos(ep.Enemy);
+            float d = Vector3.Distance(enemyPos, myPos);
             // Enemies closer than 2 m or farther than 26 m produce no tells.
             if (d > 26f || d < 2f) continue;
             // Each enemy in range has a 30% chance per 0.6 s sample.
             if (!U.Chance(0.3f)) continue;
-            LightFx.FlickerAround(ep2, 4.5f, U.Rand(0.4f, 0.9f), false, 2, sound: U.Chance(0.5f));
+            LightFx.FlickerAround(enemyPos, 4.5f, U.Rand(0.4f, 0.9f), false, 2, sound: U.Chance(0.5f));
             if (d < 12f && U.Chance(0.25f)) LightFx.FlashlightFlicker(0.35f);
         }
     }
@@ -485,15 +485,15 @@ internal static class Horror
         Scale(lastEv, 0.15f);   // quase nunca repete o mesmo sustinho seguido
         float tot = 0f;
         for (int i = 0; i < bagW.Count; i++) tot += bagW[i];
-        // r2 falls somewhere in 0..tot, and the loop subtracts each weight until r2 lands inside
-        // one event's slice.
-        float r2 = Random.value * tot;
-        // Steps is always added first, so it is the pick if rounding leaves r2 past every slice.
+        // roll falls somewhere in 0..tot, and the loop subtracts each weight until roll lands
+        // inside one event's slice.
+        float roll = Random.value * tot;
+        // Steps is always added first, so it is the pick if rounding leaves roll past every slice.
         Ev pick = bag[0];
         for (int i = 0; i < bag.Count; i++)
         {
-            if (r2 < bagW[i]) { pick = bag[i]; break; }
-            r2 -= bagW[i];
+            if (roll < bagW[i]) { pick = bag[i]; break; }
+            roll -= bagW[i];
         }
         // Only an effective event updates lastEv and lastEventTime and adds 6 Paranoia. After a
         // failed draw, the next scheduled draw is not held back by spacing.
@@ -666,9 +666,8 @@ internal static class Horror
             // The point snaps to the NavMesh within 1.5 m when possible; otherwise the raw point
             // is used.
             if (U.NavPoint(p, 1.5f, out Vector3 fix)) p = fix;
-            Vector3 sp = p;
             Step(() =>
-                Materials.Instance.Impulse(sp + Vector3.up * 0.4f, Vector3.down,
+                Materials.Instance.Impulse(p + Vector3.up * 0.4f, Vector3.down,
                     Materials.SoundType.Medium, true, false, new Materials.MaterialTrigger(), Materials.HostType.OtherPlayer));
             yield return new WaitForSeconds(U.Rand(0.42f, 0.55f));
         }
