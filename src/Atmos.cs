@@ -49,20 +49,20 @@ namespace NoiteProfunda
             if (mod != NightMod.BloodMoon && mod != NightMod.Blackout && mod != NightMod.Fog && !winter) return;
 
             // ambient — blend a little toward a mood colour, over the live colour
-            var want = CurrentAmbient(ed);
-            Color target = want;
+            var live = CurrentAmbient(ed);
+            Color target = live;
             switch (mod)
             {
-                case NightMod.Blackout:  target = want * 0.45f; break;
-                case NightMod.Fog:       target = Color.Lerp(want, new Color(0.16f, 0.17f, 0.19f), 0.25f); break;
+                case NightMod.Blackout:  target = live * 0.45f; break;
+                case NightMod.Fog:       target = Color.Lerp(live, new Color(0.16f, 0.17f, 0.19f), 0.25f); break;
                 // Blood Moon lifts red and halves the others, e.g. 0.2, 0.2, 0.2 becomes 0.285,
                 // 0.11, 0.11.
-                case NightMod.BloodMoon: target = new Color(want.r * 1.25f + 0.035f, want.g * 0.55f, want.b * 0.55f, want.a); break;
+                case NightMod.BloodMoon: target = new Color(live.r * 1.25f + 0.035f, live.g * 0.55f, live.b * 0.55f, live.a); break;
             }
             // The cool winter tint is skipped under Blood Moon so that the red cast stays.
             if (winter && mod != NightMod.BloodMoon)
                 target = new Color(target.r * 0.93f, target.g * 0.98f, target.b * 1.12f, target.a);
-            ed.OverrideAmbientColor(Color.Lerp(want, target, blend), 0.5f);
+            ed.OverrideAmbientColor(Color.Lerp(live, target, blend), 0.5f);
 
             // fog — pull the band in gently
             if (mod == NightMod.Fog || mod == NightMod.BloodMoon)
